@@ -31,7 +31,10 @@ namespace Mixer
                     for (int y = 0; y < height; y++)
                     {
                         Color shade = Color.FromArgb(picks[(x + y) % picks.Length].GetHashCode() | unchecked((int)0xFF000000));
-                        graphics.FillRectangle(new SolidBrush(shade), x * scale, y * scale, scale, scale);
+                        using (Brush brush = new SolidBrush(shade))
+                        {
+                            graphics.FillRectangle(brush, x * scale, y * scale, scale, scale);
+                        }
                     }
                 }
                 image.Save(image_file, ImageFormat.Jpeg);
