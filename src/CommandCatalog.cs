@@ -42,8 +42,10 @@ namespace DRATAVIO.Catalog
 
             try
             {
-                CatalogForm catalogForm = new CatalogForm(this);
-                catalogForm.ShowDialog();
+                using (CatalogForm catalogForm = new CatalogForm(this))
+                {
+                    catalogForm.ShowDialog();
+                }
 
                 return Autodesk.Revit.UI.Result.Succeeded;
             }
@@ -55,8 +57,9 @@ namespace DRATAVIO.Catalog
         }
 
         /// <summary>
-        /// Returns false only when the product cannot be fetched or is marked invalid; a failed
-        /// tile download still returns true with no tile path in the message.
+        /// Returns false when the product cannot be fetched or is marked invalid, or when the
+        /// transaction does not start; a failed tile download still returns true with no tile path
+        /// in the message.
         /// </summary>
         public bool AddMaterialToRevit(string product_id, out string message)
         {
@@ -89,9 +92,8 @@ namespace DRATAVIO.Catalog
             }
 
             Document doc = _cachedCmdData.Application.ActiveUIDocument.Document;
-            Transaction transaction = new Transaction(doc);
-            // If the transaction fails to start, nothing is written, yet the method still reports
-            // success with the product name.
+            // disposing rolls the transaction back when an exception skips the commit
+            using (Transaction transaction = new Transaction(doc))
             if (transaction.Start("Add material") == TransactionStatus.Started)
             {
                 //create new material
@@ -150,6 +152,11 @@ namespace DRATAVIO.Catalog
                         }
                     }
                 }
+            }
+            else
+            {
+                message = String.Format("Product \"{0}\" could not be added: the project cannot be changed now.", product_id);
+                return false;
             }
             
             message = String.Format("{0} ({1}). {2}", product.name, product.id, tile_saved ? "Tile image saved to " + tile_pathname : String.Empty);

@@ -140,7 +140,10 @@ namespace DRATAVIO.Catalog
                 }
 
                 //create random filenames
-                string fi = Path.GetFileNameWithoutExtension(Path.GetTempFileName()).ToUpper().Replace("TMP", tile_only ? "TILE" : "DECAL");
+                // the temp file only lends its name, so it is deleted at once
+                string temp_file = Path.GetTempFileName();
+                File.Delete(temp_file);
+                string fi = Path.GetFileNameWithoutExtension(temp_file).ToUpper().Replace("TMP", tile_only ? "TILE" : "DECAL");
                 string file_name = Path.Combine(Path.GetDirectoryName(CommandMixer.CachedDoc.PathName), String.Format("{1}-{0}.jpg", fi, this.company_name));
                 // The designer writes this material list beside the image, with the same base
                 // name.
@@ -367,9 +370,9 @@ namespace DRATAVIO.Catalog
                     product = Json.Deserialize<CatalogProduct>(sproduct);
                 }
             }
-            catch(Exception)
+            catch(Exception e)
             {
-                return;
+                throw new Exception(String.Format("Product \"{0}\" could not be read from the catalog.", product_id), e);
             }
 
             if (product.valid == false)
@@ -378,7 +381,8 @@ namespace DRATAVIO.Catalog
             }
 
            
-            Transaction transaction = new Transaction(doc);
+            // disposing rolls the transaction back when an exception skips the commit
+            using (Transaction transaction = new Transaction(doc))
             if (transaction.Start("Add material") == TransactionStatus.Started)
             {
                 //create new material
@@ -417,7 +421,7 @@ namespace DRATAVIO.Catalog
         {
             Document doc = _cachedCmdData.Application.ActiveUIDocument.Document;
 
-            Transaction transaction = new Transaction(doc);
+            using (Transaction transaction = new Transaction(doc))
             if (transaction.Start("Add material") == TransactionStatus.Started)
             {
                 //create new material
@@ -433,11 +437,11 @@ namespace DRATAVIO.Catalog
         private bool IsMixerRunning()
         {
             // The designer holds this named mutex while open; if it can be opened, an instance is
-            // running.
+            // running. The handle is closed at once, so that it does not keep the mutex alive.
             bool isRunning = true;
             try
             {
-                Mutex.OpenExisting("MixerNoSecondInstance");
+                Mutex.OpenExisting("MixerNoSecondInstance").Dispose();
             }
             catch (WaitHandleCannotBeOpenedException)
             {

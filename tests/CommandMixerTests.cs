@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Xunit;
@@ -33,6 +34,11 @@ public class CommandMixerTests
     [Fact]
     public void RefusesWhatItCannotTile()
     {
+        // while the designer is open; the next run, once it is closed, goes on to the next check
+        using (new Mutex(false, "MixerNoSecondInstance"))
+        {
+            Assert.Equal("Masonry Designer program is currently running. Please close all Masonry Designer applications and try again.", Run(RevitHost.Program.Open(null, 20, 10), Result.Failed));
+        }
         Assert.Equal("Please save your project before using this plugin.", Run(RevitHost.Program.Open(null, 20, 10), Result.Failed));
         Assert.Equal("Please select a wall to apply the decal to.", Run(RevitHost.Program.Open(StandIns.NewProject()), Result.Failed));
         Assert.Equal("The selected wall is not suitable for a decal.", Run(RevitHost.Program.Open(StandIns.NewProject(), 0.1, 10), Result.Failed));

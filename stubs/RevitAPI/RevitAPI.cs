@@ -229,13 +229,16 @@ namespace Autodesk.Revit.DB
 
     public enum TransactionStatus { Uninitialized, Started, Committed }
 
-    public class Transaction
+    public class Transaction : IDisposable
     {
         public Transaction(Document document) { }
 
         public TransactionStatus Start(string name) { return TransactionStatus.Started; }
 
         public TransactionStatus Commit() { return TransactionStatus.Committed; }
+
+        // keeps no undo, so there is nothing to roll back
+        public void Dispose() { }
     }
 
     public class ForgeTypeId
