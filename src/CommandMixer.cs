@@ -124,8 +124,8 @@ namespace DRATAVIO.Catalog
                 int resolution = Settings.GetSettings().Scale;
                 // Example: a 20 ft wall with 0.667 ft units gives Ceiling(29.98) - 1 = 29 units
                 // across.
-                decal_width = (int)Math.Ceiling(wall_width_feet / this.unit_length) - 1;
-                decal_height = (int)Math.Ceiling(wall_height_feet / this.unit_height) - 1;
+                decal_width = Math.Ceiling(wall_width_feet / this.unit_length) - 1;
+                decal_height = Math.Ceiling(wall_height_feet / this.unit_height) - 1;
               
                 // Always true here, so the wall-sized values above are replaced and the decal
                 // branch below never runs.
@@ -185,8 +185,8 @@ namespace DRATAVIO.Catalog
                 if (tile_only == false)
                 {
                     //copy in wall dims and start the decal process
-                    this.driver.WallWidthString = String.Copy(wall_width_str);
-                    this.driver.WallHeightString = String.Copy(wall_height_str);
+                    this.driver.WallWidthString = wall_width_str;
+                    this.driver.WallHeightString = wall_height_str;
                     this.driver.CreateDecal(material_name, file_name);
                 }
                 else
