@@ -47,13 +47,10 @@ namespace DRATAVIO.Catalog
             this.unit_height = Settings.GetSettings().UnitHeight;
             this.company_name = Settings.GetSettings().Company;
 
-            int keyboardDelay = Settings.GetSettings().KeyboardDelay;
-            int decalWindowDelay = Settings.GetSettings().DecalWindowDelay;
-            uint waitForWindowDelay = Settings.GetSettings().WaitForWindowDelay;
             this.driver = new RevitMenuDriver();
-            this.driver.KeyboardPauseMs = keyboardDelay;
-            this.driver.DecalWindowPauseMs = decalWindowDelay;
-            this.driver.WaitForWindowMs = waitForWindowDelay;
+            this.driver.KeyboardPauseMs = Settings.GetSettings().KeyboardDelay;
+            this.driver.DecalWindowPauseMs = Settings.GetSettings().DecalWindowDelay;
+            this.driver.WaitForWindowMs = Settings.GetSettings().WaitForWindowDelay;
         }
 
         
