@@ -140,12 +140,12 @@ namespace DRATAVIO.Catalog
                 // the temp file only lends its name, so it is deleted at once
                 string temp_file = Path.GetTempFileName();
                 File.Delete(temp_file);
-                string fi = Path.GetFileNameWithoutExtension(temp_file).ToUpper().Replace("TMP", tile_only ? "TILE" : "DECAL");
-                string file_name = Path.Combine(Path.GetDirectoryName(CommandMixer.CachedDoc.PathName), String.Format("{1}-{0}.jpg", fi, this.company_name));
+                string file_id = Path.GetFileNameWithoutExtension(temp_file).ToUpper().Replace("TMP", tile_only ? "TILE" : "DECAL");
+                string file_name = Path.Combine(Path.GetDirectoryName(CommandMixer.CachedDoc.PathName), String.Format("{1}-{0}.jpg", file_id, this.company_name));
                 // The designer writes this material list beside the image, with the same base
                 // name.
-                string material_info = Path.Combine(Path.GetDirectoryName(CommandMixer.CachedDoc.PathName), String.Format("{1}-{0}.txt", fi, this.company_name));
-                string material_name = String.Format("{1}-{0}", fi, this.company_name);
+                string material_info = Path.Combine(Path.GetDirectoryName(CommandMixer.CachedDoc.PathName), String.Format("{1}-{0}.txt", file_id, this.company_name));
+                string material_name = String.Format("{1}-{0}", file_id, this.company_name);
                 // With tile_only the "-T" flag leads the arguments; the output path is quoted
                 // because project folders may contain spaces.
                 string arguments = String.Format("{4} -IOUTPUT:{0}:{1}:{2} 1 1 1 1 0 \"{3}\"", resolution, decal_width, decal_height, file_name, tile_only ? " -T" : "");
